@@ -1,0 +1,18 @@
+using DradeRix.ClientApp.Communication;
+using Torbelix.Automation.Pcl.Common.Communication.Commands;
+using Torbelix.Automation.Pcl.Common.Communication.Messages;
+using Torbelix.Automation.Pcl.Common.Models;
+using Torbelix.Automation.Pcl.Common.Models.Entities;
+using Newtonsoft.Json;
+
+namespace DradeRix.ClientApp.Communication
+{
+    public class CommService
+    {
+        public CommService()
+        {
+        }
+    }
+
+
+}

@@ -1,0 +1,60 @@
+using System;
+using System.Diagnostics.CodeAnalysis;
+using System.Threading.Tasks;
+using Torbelix.Automation.Pcl.Common.Models;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using DradeRix.ClientApp.Communication;
+using SyveNo.ClientApp.Models;
+
+ 
+
+
+namespace DradeRix.ClientApp.Views
+{
+	[SuppressMessage("Microsoft.Maintainability", "CA1506:AvoidExcessiveClassCoupling", Justification = "Generated code.")]
+    public partial class SerialNumPage : ContentPage
+    {
+		private bool hasResult;
+		private readonly DeviceInfo _deviceInfo;
+
+		public Task<bool> PageClosedTask
+		{
+			get { return this.tcs.Task; }
+		}
+
+		private TaskCompletionSource<bool> tcs { get; set; }
+
+		public SerialNumPage(DeviceInfo deviceInfo)
+        {
+            InitializeComponent();
+			this.tcs = new TaskCompletionSource<bool>();
+			this._deviceInfo = deviceInfo;
+        }
+
+		private async void OnOkClicked(object sender, EventArgs args)
+		{
+            if (string.IsNullOrWhiteSpace(this.txtSerialNum.Text) || this._deviceInfo == null)
+			{
+				this.tcs.SetResult(false);
+				this.hasResult = false;
+                await this.Navigation.PopModalAsync();
+			}
+			else
+			{
+				String serialNum = this.txtSerialNum.Text.Trim();
+				bool result = await HttpService.ValidateSerialNumber(this._deviceInfo.HostName, serialNum);
+				this.tcs.SetResult(result);
+				this.hasResult = result;
+                await this.Navigation.PopModalAsync();
+			}
+		}               
+
+		private async void OnCancelClicked(object sender, EventArgs args)
+		{
+			this.tcs.TrySetResult(false);
+			this.hasResult = false;
+			await this.Navigation.PopModalAsync();
+		}
+    }
+}

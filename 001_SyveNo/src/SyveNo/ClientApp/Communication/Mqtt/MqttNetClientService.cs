@@ -1,0 +1,321 @@
+using Torbelix.Automation.Pcl.Common.Communication.Mqtt;
+using Torbelix.Automation.Pcl.Common.Communication.Messages;
+using Torbelix.Automation.Pcl.Common.Models;
+using MQTTnet;
+using MQTTnet.Client;
+using MQTTnet.Protocol;
+using Newtonsoft.Json;
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using Xamarin.Forms;
+using SyveNo.ClientApp.Models;
+
+namespace SyveNo.ClientApp.Communication.Mqtt
+{
+    /// <summary>
+    /// Client for one broker that fans every outgoing request to the command topic of each id in
+    /// the list given at construction.
+    /// </summary>
+    public class MqttNetClientService: IMqttServiceBase
+    {
+        #region constructors
+
+        /// <summary>
+        /// The id list is kept as given, so a lazy sequence is enumerated again on every subscribe
+        /// and publish.
+        /// </summary>
+        public MqttNetClientService(IEnumerable<string> lockDeviceIds,string brokerAddress, string clientId)
+        {
+            __lockDeviceIds = lockDeviceIds;
+            BrokerAddress = brokerAddress;
+            __clientId = clientId;
+        }
+        #endregion
+
+        #region internal
+        private readonly IEnumerable<string> __lockDeviceIds;
+        #endregion
+
+        #region properties
+        public string BrokerAddress { get; private set; }
+
+        public bool IsConnected
+        {
+            get { return mqttClient != null && mqttClient.IsConnected; }
+        }
+        #endregion
+
+        #region fields
+        private IMqttClient mqttClient;
+        private string __clientId;
+        #endregion
+
+        #region event handlers
+
+        public event EventHandler<Torbelix.Automation.Pcl.Common.Communication.Messages.DeviceMessageBase> MessageRecieved;
+
+        #endregion
+        
+        #region methods
+
+        /// <summary>
+        /// Connects anonymously on port 1883.
+        /// </summary>
+        public async Task Start()
+        {
+            await Start(string.Empty, string.Empty,1883);
+        }
+
+        /// <summary>
+        /// A fresh Guid is used as the MQTT client id on every start, so the stored client id only
+        /// travels inside message bodies.
+        /// </summary>
+        public async Task Start(string userName, string password, int port = 1883)
+        {
+            var mqttClientOptionBuilder = new MqttClientOptions
+            {
+                ClientId = Guid.NewGuid().ToString(),
+                CleanSession = true,
+                ChannelOptions = new MqttClientTcpOptions
+                {
+                    Server = BrokerAddress,
+                    Port = port
+                }                
+            };
+            // Credentials are sent only when a user name is given; a password without one is
+            // ignored.
+            if (!string.IsNullOrEmpty(userName))
+            {
+                mqttClientOptionBuilder.Credentials = new MqttClientCredentials
+                {
+                    Username = userName,
+                    Password = password
+                };
+            }
+            var factory = new MqttFactory();
+            mqttClient = factory.CreateMqttClient();
+            await mqttClient.ConnectAsync(mqttClientOptionBuilder);
+            // Subscription and the receive handler are attached only after a connection succeeds,
+            // so a failed connect leaves the client with neither.
+            if (mqttClient.IsConnected)
+            {
+                // Not awaited, because the method is async void; subscriptions may still be in
+                // flight after Start returns, and its exceptions do not reach the caller.
+                SubcribeForMessages();                
+                mqttClient.ApplicationMessageReceived += OnMqttMessageReceived;                           
+            }                        
+        }
+
+        /// <summary>
+        /// Messages with no payload object or that the serializer cannot turn into a device message
+        /// are dropped silently.
+        /// </summary>
+        private void OnMqttMessageReceived(object sender, MqttApplicationMessageReceivedEventArgs e)
+        {
+            if (e == null || e.ApplicationMessage == null)
+            { return; }
+
+            var rxMessage = MessageSerialisationUtility.ToDeviceMessageBase(e.ApplicationMessage.Payload);
+            if (rxMessage == null)
+            { return; }
+
+            RaiseMessageRecieved(rxMessage);            
+        }
+                private void RaiseMessageRecieved(DeviceMessageBase message)
+        {
+            MessageRecieved?.Invoke(this, message);
+        }
+
+        /// <summary>
+        /// The handler is detached before unsubscribing so no message is raised during teardown;
+        /// any exception here is swallowed.
+        /// </summary>
+        public async Task StopAsync()
+        {
+            try
+            {
+                if (mqttClient != null)
+                {
+                    mqttClient.ApplicationMessageReceived -= OnMqttMessageReceived;   
+                    UnsubcribeForMessages();
+                    // The client is dropped without a disconnect call, so IsConnected reports
+                    // false from here on.
+                    mqttClient = null;
+                }
+            }
+            catch (Exception)
+            { }
+            
+        }
+
+        private void MqttClient_Disconnected(object sender, MqttClientDisconnectedEventArgs e)
+        {
+            
+        }
+
+        /// <summary>
+        /// One subscribe request per id, at most once delivery; nothing is subscribed when the id
+        /// list is null.
+        /// </summary>
+        protected virtual async void SubcribeForMessages()
+        {
+            if (mqttClient == null || !mqttClient.IsConnected)
+            { return; }
+            
+            //subscribe to hostdevice commands
+            if(__lockDeviceIds ==null ) { return;  }
+            foreach(var id in __lockDeviceIds)
+            {
+                await mqttClient.SubscribeAsync(new List<TopicFilter> {
+                    new TopicFilter(MqttTopics.ToMqttTopic(MqttTopicType.Command, id), MqttQualityOfServiceLevel.AtMostOnce) });
+            }
+            
+        }
+
+        protected virtual async void UnsubcribeForMessages()
+        {
+            if (mqttClient == null || !mqttClient.IsConnected)
+            { return; }
+
+            //unsubscribe to hostdevice commands
+            if (__lockDeviceIds == null) { return; }
+            foreach (var id in __lockDeviceIds)
+            {
+                await mqttClient.UnsubscribeAsync(new List<string>
+                { MqttTopics.ToMqttTopic(MqttTopicType.Command, id) });
+            }
+        }
+        /// <summary>
+        /// Silently does nothing when there is no connected client; the send is not awaited by
+        /// callers.
+        /// </summary>
+        public async void PublishMessage(string topic,DeviceMessageBase message)
+        {
+            if (mqttClient == null || !mqttClient.IsConnected)
+            { return; }
+
+            await mqttClient.PublishAsync(new List<MqttApplicationMessage>
+                { new MqttApplicationMessage()
+                { Topic = topic,
+                Payload = MessageSerialisationUtility.ToBytes(message),
+                QualityOfServiceLevel = MqttQualityOfServiceLevel.AtMostOnce
+            }});        
+        }
+        #endregion
+
+        #region messages
+
+        /// <summary>
+        /// The point state from the model is sent as a SetPoint request addressed to the point's
+        /// parent device.
+        /// </summary>
+        public void SetOnOffCommand(DevicePointModel model)
+        {
+            var mngdMsg = new ManagedDeviceMessage
+            {
+                MessageId = Guid.NewGuid().ToString(),
+                MessageType = DeviceMessageType.SetPoint,
+                ClientId = __clientId,
+                DestinationId = model.ParentDeviceUniqueId,
+                Device = new DeviceInfo
+                {
+                    HostName = model.DeviceName,
+                    PointInfos = new List<DevicePointInfo>
+                    {
+                        new DevicePointInfo
+                        {
+                            DeviceName = model.DeviceName,
+                            Pin = model.Pin,
+                            State = model.State,
+                            IsActive = true, //by default
+                            PointType = (DevicePointType) model.PointType                            
+                        }
+                    }
+                }
+            };
+
+            // Unlike the other senders there is no null check on the id list here.
+            foreach(string id in __lockDeviceIds)
+            {
+                PublishMessage(MqttTopics.ToMqttTopic(MqttTopicType.HubCommand, id), mngdMsg);
+            }
+        }
+
+        public void SendDeviceRegistrationRequest()
+        {
+            var regMessage = new ManagedDeviceMessage
+            {
+                MessageId = Guid.NewGuid().ToString(),
+                MessageType = DeviceMessageType.ManagedDevice,
+                ClientId = __clientId,
+            };
+
+            if (__lockDeviceIds == null) { return; }
+            foreach (string id in __lockDeviceIds)
+            {
+                PublishMessage(MqttTopics.ToMqttTopic(MqttTopicType.HubCommand, id), regMessage);
+            }
+
+        }
+
+        /// <summary>
+        /// Each device gets its own status request with no message id; a null id list stops at the
+        /// first device.
+        /// </summary>
+        public void SendRoomDevicesInfoRequest(IEnumerable<DeviceModel> devices)
+        {
+            foreach (var device in devices)
+            {
+                var roomMngDevMessage = new ManagedDeviceMessage
+                {
+                    ClientId = __clientId,
+                    DestinationId = device.UniqueId,
+                    MessageType = DeviceMessageType.DeviceManagedStatus
+                };
+
+                if (__lockDeviceIds == null) { return; }
+                foreach (string id in __lockDeviceIds)
+                {
+                    PublishMessage(MqttTopics.ToMqttTopic(MqttTopicType.HubCommand, id), roomMngDevMessage);
+                }
+            }         
+            
+        }
+
+        public void SendHubInfoRequest()
+        {
+            var hubInfoMessage = new DeviceMessageBase
+            {
+                MessageId = Guid.NewGuid().ToString(),
+                MessageType = DeviceMessageType.HubInfo,
+                ClientId = __clientId
+            };
+
+            if (__lockDeviceIds == null) { return; }
+            foreach (string id in __lockDeviceIds)
+            {
+                PublishMessage(MqttTopics.ToMqttTopic(MqttTopicType.HubCommand, id), hubInfoMessage);
+            }
+        }
+
+        public void SendDeviceRestartCommand(DeviceModel deviceModel)
+        {
+            var deviceRestartCmd = new DeviceMessageBase
+            {
+                MessageId = Guid.NewGuid().ToString(),
+                MessageType = DeviceMessageType.RestartCommand,
+                ClientId = __clientId,
+                DestinationId = deviceModel.UniqueId
+            };
+
+            if (__lockDeviceIds == null) { return; }
+            foreach (string id in __lockDeviceIds)
+            {
+                PublishMessage(MqttTopics.ToMqttTopic(MqttTopicType.HubCommand, id), deviceRestartCmd);
+            }
+        }
+
+        #endregion
+    }
+}

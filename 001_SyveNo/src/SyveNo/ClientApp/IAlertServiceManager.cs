@@ -1,0 +1,12 @@
+namespace SyveNo.ClientApp
+{
+    public interface IAlertServiceManager
+    {
+        /// <summary>
+        /// Starts the platform alert service.
+        /// </summary>
+        void StartAlertService();
+        void StopAlertService();
+        bool IsAlertServiceRunning();
+    }
+}

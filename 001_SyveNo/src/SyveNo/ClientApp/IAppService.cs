@@ -1,0 +1,10 @@
+namespace SyveNo.ClientApp
+{
+    public interface IAppService
+    {
+        /// <summary>
+        /// Closes the app through the platform.
+        /// </summary>
+        void CloseApp();
+    }
+}
