@@ -1,9 +1,7 @@
 using Torbelix.Automation.Pcl.Common.Communication.Messages;
 using DradeRix.ClientApp.Views;
 using Newtonsoft.Json;
-using Plugin.Connectivity.Abstractions;
 using SyveNo.ClientApp.Communication;
-using SyveNo.ClientApp.Communication.Http;
 using SyveNo.ClientApp.Models;
 using SyveNo.ClientApp.Views;
 using System;

@@ -1,8 +1,6 @@
 using DradeRix.ClientApp.Communication;
-using Torbelix.Automation.Pcl.Common.Communication.Commands;
 using Torbelix.Automation.Pcl.Common.Communication.Messages;
 using Torbelix.Automation.Pcl.Common.Models;
-using Torbelix.Automation.Pcl.Common.Models.Entities;
 using Newtonsoft.Json;
 
 namespace DradeRix.ClientApp.Communication

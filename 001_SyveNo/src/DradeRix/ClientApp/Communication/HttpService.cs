@@ -5,7 +5,6 @@ using System.Net.Http;
 using System.Threading.Tasks;
 using Torbelix.Automation.Pcl.Common.Communication.Messages;
 using Torbelix.Automation.Pcl.Common.Models;
-using Torbelix.Automation.Pcl.Common.Models.Entities;
 using Newtonsoft.Json;
 using SyveNo.ClientApp.Models;
 using Rssdp;

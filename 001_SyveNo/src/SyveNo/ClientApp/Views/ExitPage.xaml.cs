@@ -1,6 +1,5 @@
 using System.Linq;
 using DradeRix.ClientApp.Views;
-using SyveNo.ClientApp.Config;
 using SyveNo.ClientApp.Models;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

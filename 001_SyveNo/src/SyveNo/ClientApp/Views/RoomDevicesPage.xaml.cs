@@ -19,12 +19,12 @@ namespace SyveNo.ClientApp.Views
 
         /// <summary>
         /// Reloads on every appearance so the list is fresh after returning from a controller
-        /// screen. Only devices placed in rooms are listed.
+        /// screen. All stored devices are listed, since nothing assigns rooms.
         /// </summary>
         protected override void OnAppearing()
         {
             base.OnAppearing();
-            List<DeviceModel> devices = (App.Database.GetAllDevices(showDeviceInRoom: true)).ToList();
+            List<DeviceModel> devices = (App.Database.GetAllDevices(getAvailableOnly: false)).ToList();
             LvDevices.ItemsSource = devices;
         }
 

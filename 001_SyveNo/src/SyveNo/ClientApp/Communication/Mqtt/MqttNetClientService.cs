@@ -2,11 +2,14 @@ using Torbelix.Automation.Pcl.Common.Communication.Mqtt;
 using Torbelix.Automation.Pcl.Common.Communication.Messages;
 using Torbelix.Automation.Pcl.Common.Models;
 using MQTTnet;
-using MQTTnet.Client;
+using MQTTnet.Packets;
 using MQTTnet.Protocol;
 using Newtonsoft.Json;
 using System;
+using System.Buffers;
 using System.Collections.Generic;
+using System.Net;
+using System.Text;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using SyveNo.ClientApp.Models;
@@ -79,21 +82,16 @@ namespace SyveNo.ClientApp.Communication.Mqtt
                 CleanSession = true,
                 ChannelOptions = new MqttClientTcpOptions
                 {
-                    Server = BrokerAddress,
-                    Port = port
+                    RemoteEndpoint = new DnsEndPoint(BrokerAddress, port)
                 }                
             };
             // Credentials are sent only when a user name is given; a password without one is
             // ignored.
             if (!string.IsNullOrEmpty(userName))
             {
-                mqttClientOptionBuilder.Credentials = new MqttClientCredentials
-                {
-                    Username = userName,
-                    Password = password
-                };
+                mqttClientOptionBuilder.Credentials = new MqttClientCredentials(userName, Encoding.UTF8.GetBytes(password ?? string.Empty));
             }
-            var factory = new MqttFactory();
+            var factory = new MqttClientFactory();
             mqttClient = factory.CreateMqttClient();
             await mqttClient.ConnectAsync(mqttClientOptionBuilder);
             // Subscription and the receive handler are attached only after a connection succeeds,
@@ -103,7 +101,7 @@ namespace SyveNo.ClientApp.Communication.Mqtt
                 // Not awaited, because the method is async void; subscriptions may still be in
                 // flight after Start returns, and its exceptions do not reach the caller.
                 SubcribeForMessages();                
-                mqttClient.ApplicationMessageReceived += OnMqttMessageReceived;                           
+                mqttClient.ApplicationMessageReceivedAsync += OnMqttMessageReceived;                           
             }                        
         }
 
@@ -111,16 +109,17 @@ namespace SyveNo.ClientApp.Communication.Mqtt
         /// Messages with no payload object or that the serializer cannot turn into a device message
         /// are dropped silently.
         /// </summary>
-        private void OnMqttMessageReceived(object sender, MqttApplicationMessageReceivedEventArgs e)
+        private Task OnMqttMessageReceived(MqttApplicationMessageReceivedEventArgs e)
         {
             if (e == null || e.ApplicationMessage == null)
-            { return; }
+            { return Task.CompletedTask; }
 
-            var rxMessage = MessageSerialisationUtility.ToDeviceMessageBase(e.ApplicationMessage.Payload);
+            var rxMessage = MessageSerialisationUtility.ToDeviceMessageBase(e.ApplicationMessage.Payload.ToArray());
             if (rxMessage == null)
-            { return; }
+            { return Task.CompletedTask; }
 
             RaiseMessageRecieved(rxMessage);            
+            return Task.CompletedTask;
         }
                 private void RaiseMessageRecieved(DeviceMessageBase message)
         {
@@ -137,7 +136,7 @@ namespace SyveNo.ClientApp.Communication.Mqtt
             {
                 if (mqttClient != null)
                 {
-                    mqttClient.ApplicationMessageReceived -= OnMqttMessageReceived;   
+                    mqttClient.ApplicationMessageReceivedAsync -= OnMqttMessageReceived;   
                     UnsubcribeForMessages();
                     // The client is dropped without a disconnect call, so IsConnected reports
                     // false from here on.
@@ -167,8 +166,8 @@ namespace SyveNo.ClientApp.Communication.Mqtt
             if(__lockDeviceIds ==null ) { return;  }
             foreach(var id in __lockDeviceIds)
             {
-                await mqttClient.SubscribeAsync(new List<TopicFilter> {
-                    new TopicFilter(MqttTopics.ToMqttTopic(MqttTopicType.Command, id), MqttQualityOfServiceLevel.AtMostOnce) });
+                await mqttClient.SubscribeAsync(new MqttClientSubscribeOptions { TopicFilters = new List<MqttTopicFilter> {
+                    new MqttTopicFilter { Topic = MqttTopics.ToMqttTopic(MqttTopicType.Command, id), QualityOfServiceLevel = MqttQualityOfServiceLevel.AtMostOnce } } });
             }
             
         }
@@ -182,8 +181,8 @@ namespace SyveNo.ClientApp.Communication.Mqtt
             if (__lockDeviceIds == null) { return; }
             foreach (var id in __lockDeviceIds)
             {
-                await mqttClient.UnsubscribeAsync(new List<string>
-                { MqttTopics.ToMqttTopic(MqttTopicType.Command, id) });
+                await mqttClient.UnsubscribeAsync(new MqttClientUnsubscribeOptions { TopicFilters = new List<string>
+                { MqttTopics.ToMqttTopic(MqttTopicType.Command, id) } });
             }
         }
         /// <summary>
@@ -195,12 +194,11 @@ namespace SyveNo.ClientApp.Communication.Mqtt
             if (mqttClient == null || !mqttClient.IsConnected)
             { return; }
 
-            await mqttClient.PublishAsync(new List<MqttApplicationMessage>
-                { new MqttApplicationMessage()
+            await mqttClient.PublishAsync(new MqttApplicationMessage()
                 { Topic = topic,
-                Payload = MessageSerialisationUtility.ToBytes(message),
+                Payload = new ReadOnlySequence<byte>(MessageSerialisationUtility.ToBytes(message)),
                 QualityOfServiceLevel = MqttQualityOfServiceLevel.AtMostOnce
-            }});        
+            });        
         }
         #endregion
 

@@ -2,7 +2,6 @@ using Torbelix.Automation.Pcl.Common.Communication.Messages;
 using Torbelix.Automation.Pcl.Common.Communication.Mqtt;
 using Torbelix.Automation.Pcl.Common.Models;
 using MQTTnet;
-using MQTTnet.Client;
 using MQTTnet.Protocol;
 using Newtonsoft.Json;
 using System.Collections.Generic;

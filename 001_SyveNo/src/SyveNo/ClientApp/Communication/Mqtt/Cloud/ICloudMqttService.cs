@@ -1,0 +1,6 @@
+namespace SyveNo.ClientApp.Communication.Mqtt.Cloud
+{
+    public interface ICloudMqttService : IMqttServiceBase
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace SyveNo.ClientApp.Communication.Mqtt.Local
+{
+    public interface ILocalMqttService : IMqttServiceBase
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using MvvmHelpers;
+
+namespace SyveNo.ClientApp.ViewModels
+{
+    public class BaseDataObject : ObservableObject
+    {
+    }
+}
