@@ -2,6 +2,7 @@ using Android.App;
 using Android.Content;
 using SyveNo.ClientApp.Droid.Services;
 
+[assembly: Xamarin.Forms.Dependency(typeof(SyveNo.ClientApp.Droid.AlertServiceManager))]
 namespace SyveNo.ClientApp.Droid
 {
     public class AlertServiceManager : IAlertServiceManager

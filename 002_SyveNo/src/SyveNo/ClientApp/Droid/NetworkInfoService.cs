@@ -2,6 +2,7 @@ using Android.Content;
 using Android.Net;
 using DradeRix.ClientApp;
 
+[assembly: Xamarin.Forms.Dependency(typeof(SyveNo.ClientApp.Droid.NetworkInfoService))]
 namespace SyveNo.ClientApp.Droid
 {
     public class NetworkInfoService : INetworkInfoService
