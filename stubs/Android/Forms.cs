@@ -25,7 +25,16 @@ namespace Xamarin.Forms
         {
             Context = activity;
             Device.PlatformServices = new HeadlessPlatformServices();
+            Device.Info = new PhoneInfo();
+            Device.SetIdiom(TargetIdiom.Phone);
             DependencyService.Register<ISystemResourcesProvider, HeadlessResources>();
+        }
+
+        private class PhoneInfo : DeviceInfo
+        {
+            public override Size PixelScreenSize => new Size(1080, 1920);
+            public override Size ScaledScreenSize => new Size(360, 640);
+            public override double ScalingFactor => 3;
         }
 
         private class HeadlessResources : ISystemResourcesProvider

@@ -65,8 +65,9 @@ namespace SyveNo.ClientApp.Views
 
         private void InitCommService()
         {
-            // Subscribed once in the constructor but removed in OnDisappearing, so after the page
-            // reappears feedback is no longer received.
+            // Hooked again on every appearance, since OnDisappearing removes it; removing first keeps
+            // a single subscription.
+            CommFactory.MessageRecieved -= MqttService_MessageRecieved;
             CommFactory.MessageRecieved += MqttService_MessageRecieved;
         }
 
@@ -82,6 +83,7 @@ namespace SyveNo.ClientApp.Views
         protected override void OnAppearing()
         {
             base.OnAppearing();
+            InitCommService();
 
             _deviceModel = this.BindingContext as DeviceModel;
             if (_deviceModel == null || _deviceModel.Points == null)

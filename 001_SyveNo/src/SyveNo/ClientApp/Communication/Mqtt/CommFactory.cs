@@ -79,9 +79,15 @@ namespace SyveNo.ClientApp.Communication.Mqtt
             RaiseMessageReceived(e);
         }
 
+        /// <summary>
+        /// Throws when no connected cloud service came up, so the caller can report it.
+        /// </summary>
         public static async Task StartCloudMqttAsync()
         {
-            await GetCloudMqttService(GetAllDevicesIds());
+            if ((await GetCloudMqttService(GetAllDevicesIds()))?.IsConnected != true)
+            {
+                throw new InvalidOperationException("Could not connect to the cloud broker.");
+            }
         }
 
         private static async Task<ICloudMqttService> GetCloudMqttService(IEnumerable<string> deviceIds)

@@ -1,0 +1,106 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using Android.Host;
+using SyveNo.ClientApp;
+using SyveNo.ClientApp.Communication.Mqtt;
+using Xamarin.Forms;
+using Xunit;
+using Xunit.Sdk;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace SyveNo.Tests
+{
+    /// <summary>
+    /// The app as MainActivity starts it on the Android host stand-in, against the lock stand-in, with a
+    /// database of the tests' own.
+    /// </summary>
+    public static class Harness
+    {
+        public const string LockId = "LOCK-T1";
+        public const string Serial = "SN-T1";
+
+        static Harness()
+        {
+            Environment.SetEnvironmentVariable("HOME", Directory.CreateTempSubdirectory("syveno").FullName);
+            Environment.SetEnvironmentVariable("SSDP_SEARCH_ADDRESS", "127.0.0.1:1900");
+            Screen.Output = TextWriter.Null;
+            RestartLock();
+        }
+
+        public static StarLock.Lock Lock { get; private set; }
+
+        public static void RestartLock()
+        {
+            Lock?.StopAsync().Wait();
+            Lock = new StarLock.Lock(LockId, Serial, false);
+            Lock.StartAsync().Wait();
+        }
+
+        /// <summary>
+        /// Starts the app afresh: Wi-Fi, no connection, no alert service, default PIN, no alerts, and the lock
+        /// stored or not.
+        /// </summary>
+        public static void Start(bool storedLock)
+        {
+            Screen.Launch();
+            Network.Set("wifi");
+            CommFactory.Stop().Wait();
+            if (App.IsAlertServiceRunning)
+                MainThread.Invoke(() => { DependencyService.Get<IAlertServiceManager>().StopAlertService(); return 0; });
+            App.Database.CleanDevices();
+            App.Database.ClearAllAlerts();
+            App.Database.UpdatePIN("1234");
+            if (storedLock)
+                App.Database.SaveDevice(Lock.Info);
+            Screen.Launch();
+            Until(storedLock ? "(Connect over WiFi)" : "(Search)");
+        }
+
+        /// <summary>
+        /// Waits until the screen shows the text, and gives the screen.
+        /// </summary>
+        public static string Until(string text, int seconds = 15)
+        {
+            var deadline = DateTime.UtcNow.AddSeconds(seconds);
+            string shown;
+            do
+            {
+                shown = Screen.Look();
+                if (shown.Contains(text))
+                    return shown;
+                Thread.Sleep(100);
+            }
+            while (DateTime.UtcNow < deadline);
+            throw new XunitException($"'{text}' is not shown:\n{shown}");
+        }
+
+        /// <summary>
+        /// Waits until a printed line (toast, alert) holds the text.
+        /// </summary>
+        public static void Printed(string text, int seconds = 15)
+        {
+            var deadline = DateTime.UtcNow.AddSeconds(seconds);
+            while (!Screen.Transcript.Any(l => l.Contains(text)))
+            {
+                if (DateTime.UtcNow > deadline)
+                    throw new XunitException($"'{text}' was not printed:\n{string.Join("\n", Screen.Transcript.TakeLast(10))}");
+                Thread.Sleep(100);
+            }
+        }
+
+        /// <summary>
+        /// Lets the app's network work finish.
+        /// </summary>
+        public static void Settle(double seconds = 1) => Thread.Sleep(TimeSpan.FromSeconds(seconds));
+
+        public static void ConnectOverWifi()
+        {
+            Screen.Tap("Connect over WiFi");
+            Until("Connected over WiFi (Local)");
+        }
+    }
+}
