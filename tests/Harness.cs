@@ -33,11 +33,22 @@ namespace SyveNo.Tests
 
         public static StarLock.Lock Lock { get; private set; }
 
+        /// <summary>
+        /// Printed lines before this one are passed over.
+        /// </summary>
+        private static int __seen;
+
+        /// <summary>
+        /// Commands the lock got before this one are passed over.
+        /// </summary>
+        private static int __lockSeen;
+
         public static void RestartLock()
         {
             Lock?.StopAsync().Wait();
             Lock = new StarLock.Lock(LockId, Serial, false);
             Lock.StartAsync().Wait();
+            __lockSeen = 0;
         }
 
         /// <summary>
@@ -57,6 +68,8 @@ namespace SyveNo.Tests
             if (storedLock)
                 App.Database.SaveDevice(Lock.Info);
             Screen.Launch();
+            __seen = Screen.Transcript.Count;
+            __lockSeen = Lock.Commands.Count;
             Until(storedLock ? "(Connect over WiFi)" : "(Search)");
         }
 
@@ -84,12 +97,36 @@ namespace SyveNo.Tests
         public static void Printed(string text, int seconds = 15)
         {
             var deadline = DateTime.UtcNow.AddSeconds(seconds);
-            while (!Screen.Transcript.Any(l => l.Contains(text)))
+            int found;
+            while ((found = Screen.Transcript.Skip(__seen).ToList().FindIndex(l => l.Contains(text))) < 0)
             {
                 if (DateTime.UtcNow > deadline)
-                    throw new XunitException($"'{text}' was not printed:\n{string.Join("\n", Screen.Transcript.TakeLast(10))}");
+                    throw new XunitException($"'{text}' was not printed:\n{string.Join("\n", Screen.Transcript.Skip(__seen))}");
                 Thread.Sleep(100);
             }
+            __seen += found + 1;
+        }
+
+        /// <summary>
+        /// Waits until the lock got a command that holds the text.
+        /// </summary>
+        public static void LockGot(string text, int seconds = 15)
+        {
+            var deadline = DateTime.UtcNow.AddSeconds(seconds);
+            while (!Lock.Commands.Skip(__lockSeen).Any(c => c.Contains(text)))
+            {
+                if (DateTime.UtcNow > deadline)
+                    throw new XunitException($"the lock did not get '{text}':\n{string.Join("\n", Lock.Commands.Skip(__lockSeen))}");
+                Thread.Sleep(100);
+            }
+        }
+
+        /// <summary>
+        /// The number the screen gives the nth element shown as the text.
+        /// </summary>
+        public static string Nth(string shownText, int nth)
+        {
+            return Screen.Look().Split('\n').Where(l => l.EndsWith("] " + shownText)).Select(l => l.Trim().Split(']')[0].TrimStart('[')).ElementAt(nth - 1);
         }
 
         /// <summary>
