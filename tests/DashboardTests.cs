@@ -26,19 +26,25 @@ namespace SyveNo.Tests
             Until("row: Room Controller - 127.0.0.1");
             Screen.Select("Room Controller");
             Until("State False");
+            LockGot("DeviceManagedStatus");
+            Settle(0.5);
 
+            // A user's taps come one after the other, each answered before the next.
+            var broker = cloud ? "mqtt 1883" : "mqtt 1884";
             Screen.Tap(Nth("(On)", 1));
+            Assert.Contains("Pin 1\n    State True", Screen.Look());
+            LockGot(broker + " SetPoint pin 1 on");
+            Settle(0.5);
             Screen.Tap(Nth("(On)", 2));
+            LockGot(broker + " SetPoint pin 2 on");
+            Settle(0.5);
             Assert.DoesNotContain("State False", Screen.Look());
-            LockGot(cloud ? "mqtt 1883 SetPoint pin 2 on" : "mqtt 1884 SetPoint pin 2 on");
-            Settle();
             Assert.True(Lock.RelayState(1) && Lock.RelayState(2));
 
             // The lock's answer to the refresh brings a change made at the lock.
             Lock.Info.PointInfos.ForEach(p => p.State = false);
             Screen.Tap("refresh");
             Until("State False");
-            Lock.Info.PointInfos.ForEach(p => p.State = false);
         }
 
         [Fact]
@@ -59,7 +65,6 @@ namespace SyveNo.Tests
             Lock.Info.PointInfos[0].State = true;
             Screen.Tap("refresh");
             Until("State True");
-            Lock.Info.PointInfos[0].State = false;
         }
 
         [Fact]
@@ -73,11 +78,16 @@ namespace SyveNo.Tests
             Assert.Contains("== Dashboard ==", Screen.Look());
         }
 
-        private static void Publish(DeviceMessageBase message)
+        /// <summary>
+        /// Publishes on the lock's command topic on its own broker, as another sender.
+        /// </summary>
+        internal static void Publish(DeviceMessageBase message) => Publish(MessageSerialisationUtility.ToBytes(message));
+
+        internal static void Publish(byte[] payload)
         {
             using var client = new MqttClientFactory().CreateMqttClient();
             client.ConnectAsync(new MqttClientOptionsBuilder().WithTcpServer("127.0.0.1", 1884).Build()).Wait();
-            client.PublishBinaryAsync(MqttTopics.ToMqttTopic(MqttTopicType.Command, LockId), MessageSerialisationUtility.ToBytes(message)).Wait();
+            client.PublishBinaryAsync(MqttTopics.ToMqttTopic(MqttTopicType.Command, LockId), payload).Wait();
         }
     }
 }

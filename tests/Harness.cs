@@ -58,6 +58,7 @@ namespace SyveNo.Tests
         public static void Start(bool storedLock)
         {
             Screen.Launch();
+            Lock.Info.PointInfos.ForEach(p => p.State = false);
             Network.Set("wifi");
             CommFactory.Stop().Wait();
             if (App.IsAlertServiceRunning)

@@ -300,7 +300,7 @@ namespace Android.Host
                     Add(text, indent, $"({button.Text})", button.Text, IsEnabled(button), _ => ((IButtonController)button).SendClicked(), "tap");
                     return;
                 case Entry entry:
-                    Add(text, indent, $"<{entry.Placeholder}: {entry.Text}>", entry.Placeholder ?? string.Empty, IsEnabled(entry), value => entry.Text = value, "type");
+                    Add(text, indent, $"<{entry.Placeholder}: {entry.Text}>", entry.Placeholder ?? string.Empty, IsEnabled(entry), value => TypeInto(entry, value), "type");
                     return;
                 case Switch toggle:
                     Add(text, indent, "switch " + (toggle.IsToggled ? "on" : "off"), "switch", IsEnabled(toggle), _ => toggle.IsToggled = !toggle.IsToggled, "tap");
@@ -331,6 +331,16 @@ namespace Android.Host
                 foreach (var action in cell.ContextActions)
                     Add(text, indent + "  ", action.Text + " (context action)", action.Text, action.IsEnabled, _ => ((IMenuItemController)action).Activate(), "tap");
             }
+        }
+
+        /// <summary>
+        /// Clears the entry, then types the text a key at a time, as the keyboard does.
+        /// </summary>
+        private static void TypeInto(Entry entry, string value)
+        {
+            entry.Text = string.Empty;
+            foreach (var key in value)
+                entry.Text += key;
         }
 
         private static bool IsEnabled(VisualElement element)
