@@ -164,6 +164,7 @@ namespace SyveNo.Tests
             var shown = Screen.Look();
             Assert.Contains("(Refresh Database) (disabled)", shown);
             Assert.Contains("(Edit) (disabled)", shown);
+            Assert.Contains("Delete (context action) (disabled)", shown);
         }
 
         [Fact]

@@ -51,6 +51,8 @@ namespace Android.Host
         /// </summary>
         public static void Launch()
         {
+            // Android gives every app its personal folder.
+            Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.Personal, Environment.SpecialFolderOption.DoNotVerify));
             var activity = Directory.GetFiles(AppContext.BaseDirectory, "*.dll")
                 .SelectMany(LauncherActivities)
                 .First();
@@ -329,7 +331,7 @@ namespace Android.Host
                 if (cell is ViewCell viewCell)
                     RenderView(viewCell.View, text, indent + "  ");
                 foreach (var action in cell.ContextActions)
-                    Add(text, indent + "  ", action.Text + " (context action)", action.Text, action.IsEnabled, _ => ((IMenuItemController)action).Activate(), "tap");
+                    Add(text, indent + "  ", action.Text + " (context action)", action.Text, action.IsEnabled && IsEnabled(list), _ => ((IMenuItemController)action).Activate(), "tap");
             }
         }
 
