@@ -79,17 +79,9 @@ namespace SyveNo.Tests
         /// </summary>
         public static string Until(string text, int seconds = 15)
         {
-            var deadline = DateTime.UtcNow.AddSeconds(seconds);
-            string shown;
-            do
-            {
-                shown = Screen.Look();
-                if (shown.Contains(text))
-                    return shown;
-                Thread.Sleep(100);
-            }
-            while (DateTime.UtcNow < deadline);
-            throw new XunitException($"'{text}' is not shown:\n{shown}");
+            string shown = null;
+            WaitFor(() => (shown = Screen.Look()).Contains(text), () => $"'{text}' is not shown:\n{shown}", seconds);
+            return shown;
         }
 
         /// <summary>
@@ -97,14 +89,9 @@ namespace SyveNo.Tests
         /// </summary>
         public static void Printed(string text, int seconds = 15)
         {
-            var deadline = DateTime.UtcNow.AddSeconds(seconds);
-            int found;
-            while ((found = Screen.Transcript.Skip(__seen).ToList().FindIndex(l => l.Contains(text))) < 0)
-            {
-                if (DateTime.UtcNow > deadline)
-                    throw new XunitException($"'{text}' was not printed:\n{string.Join("\n", Screen.Transcript.Skip(__seen))}");
-                Thread.Sleep(100);
-            }
+            int found = -1;
+            WaitFor(() => (found = Screen.Transcript.Skip(__seen).ToList().FindIndex(l => l.Contains(text))) >= 0,
+                () => $"'{text}' was not printed:\n{string.Join("\n", Screen.Transcript.Skip(__seen))}", seconds);
             __seen += found + 1;
         }
 
@@ -113,11 +100,17 @@ namespace SyveNo.Tests
         /// </summary>
         public static void LockGot(string text, int seconds = 15)
         {
+            WaitFor(() => Lock.Commands.Skip(__lockSeen).Any(c => c.Contains(text)),
+                () => $"the lock did not get '{text}':\n{string.Join("\n", Lock.Commands.Skip(__lockSeen))}", seconds);
+        }
+
+        private static void WaitFor(Func<bool> done, Func<string> failure, int seconds)
+        {
             var deadline = DateTime.UtcNow.AddSeconds(seconds);
-            while (!Lock.Commands.Skip(__lockSeen).Any(c => c.Contains(text)))
+            while (!done())
             {
                 if (DateTime.UtcNow > deadline)
-                    throw new XunitException($"the lock did not get '{text}':\n{string.Join("\n", Lock.Commands.Skip(__lockSeen))}");
+                    throw new XunitException(failure());
                 Thread.Sleep(100);
             }
         }

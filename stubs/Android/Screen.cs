@@ -86,17 +86,16 @@ namespace Android.Host
             MessagingCenter.Subscribe<Page, AlertArguments>(application, Page.AlertSignalName, (page, alert) =>
             {
                 __alerts.Enqueue(alert);
-                Print($"alert: {alert.Title}: {alert.Message} [{string.Join(" | ", AlertButtons(alert))}]");
+                Print(Describe(alert));
             });
             MainThread.AfterWork -= Reconcile;
             MainThread.AfterWork += Reconcile;
         }
 
-        private static IEnumerable<string> AlertButtons(AlertArguments alert)
+        private static string Describe(AlertArguments alert)
         {
-            if (alert.Accept != null)
-                yield return "accept: " + alert.Accept;
-            yield return "cancel: " + alert.Cancel;
+            var accept = alert.Accept != null ? $"accept: {alert.Accept} | " : string.Empty;
+            return $"alert: {alert.Title}: {alert.Message} [{accept}cancel: {alert.Cancel}]";
         }
 
         /// <summary>
@@ -251,7 +250,7 @@ namespace Android.Host
             var text = new StringBuilder();
             RenderPage(__navigation.Modals.LastOrDefault() ?? __mainPage, text, "");
             foreach (var alert in __alerts)
-                text.AppendLine($"alert: {alert.Title}: {alert.Message} [{string.Join(" | ", AlertButtons(alert))}]");
+                text.AppendLine(Describe(alert));
             return text.ToString();
         }
 
