@@ -13,9 +13,19 @@ namespace DradeRix.ClientApp.Communication
 {
     class HttpService
     {
+        /// <summary>
+        /// An unreachable device gives false, as a refused serial number does.
+        /// </summary>
         public static async Task<bool> ValidateSerialNumber(string ipAddress, string serialNum)
         {
-            return await GetHttpResult(ipAddress, serialNum);
+            try
+            {
+                return await GetHttpResult(ipAddress, serialNum);
+            }
+            catch
+            {
+                return false;
+            }
         }
 
         private static async Task<bool> GetHttpResult(string ipAddress, string serialNum)

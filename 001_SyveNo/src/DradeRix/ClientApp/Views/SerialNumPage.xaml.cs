@@ -32,11 +32,17 @@ namespace DradeRix.ClientApp.Views
 			this._deviceInfo = deviceInfo;
         }
 
+		protected override void OnDisappearing()
+		{
+			base.OnDisappearing();
+			this.tcs.TrySetResult(this.hasResult);
+		}
+
 		private async void OnOkClicked(object sender, EventArgs args)
 		{
             if (string.IsNullOrWhiteSpace(this.txtSerialNum.Text) || this._deviceInfo == null)
 			{
-				this.tcs.SetResult(false);
+				if (!this.tcs.TrySetResult(false)) { return; }
 				this.hasResult = false;
                 await this.Navigation.PopModalAsync();
 			}
@@ -44,7 +50,8 @@ namespace DradeRix.ClientApp.Views
 			{
 				String serialNum = this.txtSerialNum.Text.Trim();
 				bool result = await HttpService.ValidateSerialNumber(this._deviceInfo.HostName, serialNum);
-				this.tcs.SetResult(result);
+				// A second tap, Cancel or Back may have closed the page while the check ran.
+				if (!this.tcs.TrySetResult(result)) { return; }
 				this.hasResult = result;
                 await this.Navigation.PopModalAsync();
 			}
