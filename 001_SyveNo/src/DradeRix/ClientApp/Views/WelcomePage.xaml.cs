@@ -80,9 +80,17 @@ namespace DradeRix.ClientApp.Views
             var isDevice = await ValidateLocalDevice();
             if (isDevice)
             {
-                await CommFactory.StartLocalMqttAsync();
-                await Task.Delay(1000);
-                Application.Current.MainPage = new MainPage();
+                // A lock whose broker cannot be reached is reported as the lock not found.
+                try
+                {
+                    await CommFactory.StartLocalMqttAsync();
+                    await Task.Delay(1000);
+                    Application.Current.MainPage = new MainPage();
+                }
+                catch
+                {
+                    UserMessageHelper.ShowToast("No Local Device Found !");
+                }
             }
             else
             {

@@ -37,9 +37,15 @@ namespace SyveNo.ClientApp.Communication.Mqtt
 
         #region Public Methods
 
+        /// <summary>
+        /// Throws when no connected local service came up, so the caller can report it.
+        /// </summary>
         public static async Task StartLocalMqttAsync()
         {
-            await StartLocalMqttService();
+            if ((await StartLocalMqttService())?.IsConnected != true)
+            {
+                throw new InvalidOperationException("Could not connect to the lock's broker.");
+            }
         }
 
         private static async Task<IMqttServiceBase> StartLocalMqttService()
@@ -143,7 +149,7 @@ namespace SyveNo.ClientApp.Communication.Mqtt
             catch
             {
             }
-            ClientId = string.Empty;
+            ClientId = System.Guid.NewGuid().ToString();
         }
 
         #endregion

@@ -98,9 +98,8 @@ namespace SyveNo.ClientApp.Communication.Mqtt
             // so a failed connect leaves the client with neither.
             if (mqttClient.IsConnected)
             {
-                // Not awaited, because the method is async void; subscriptions may still be in
-                // flight after Start returns, and its exceptions do not reach the caller.
-                SubcribeForMessages();                
+                // Awaited, so a failed subscription reaches the caller of Start.
+                await SubcribeForMessages();                
                 mqttClient.ApplicationMessageReceivedAsync += OnMqttMessageReceived;                           
             }                        
         }
@@ -128,7 +127,7 @@ namespace SyveNo.ClientApp.Communication.Mqtt
 
         /// <summary>
         /// The handler is detached before unsubscribing so no message is raised during teardown;
-        /// any exception here is swallowed.
+        /// then the client disconnects. Any exception here is swallowed.
         /// </summary>
         public async Task StopAsync()
         {
@@ -137,9 +136,8 @@ namespace SyveNo.ClientApp.Communication.Mqtt
                 if (mqttClient != null)
                 {
                     mqttClient.ApplicationMessageReceivedAsync -= OnMqttMessageReceived;   
-                    UnsubcribeForMessages();
-                    // The client is dropped without a disconnect call, so IsConnected reports
-                    // false from here on.
+                    await UnsubcribeForMessages();
+                    await mqttClient.DisconnectAsync();
                     mqttClient = null;
                 }
             }
@@ -157,7 +155,7 @@ namespace SyveNo.ClientApp.Communication.Mqtt
         /// One subscribe request per id, at most once delivery; nothing is subscribed when the id
         /// list is null.
         /// </summary>
-        protected virtual async void SubcribeForMessages()
+        protected virtual async Task SubcribeForMessages()
         {
             if (mqttClient == null || !mqttClient.IsConnected)
             { return; }
@@ -172,7 +170,7 @@ namespace SyveNo.ClientApp.Communication.Mqtt
             
         }
 
-        protected virtual async void UnsubcribeForMessages()
+        protected virtual async Task UnsubcribeForMessages()
         {
             if (mqttClient == null || !mqttClient.IsConnected)
             { return; }
@@ -186,19 +184,24 @@ namespace SyveNo.ClientApp.Communication.Mqtt
             }
         }
         /// <summary>
-        /// Silently does nothing when there is no connected client; the send is not awaited by
-        /// callers.
+        /// Silently does nothing when there is no connected client or the send fails; the send is
+        /// not awaited by callers.
         /// </summary>
         public async void PublishMessage(string topic,DeviceMessageBase message)
         {
             if (mqttClient == null || !mqttClient.IsConnected)
             { return; }
 
-            await mqttClient.PublishAsync(new MqttApplicationMessage()
-                { Topic = topic,
-                Payload = new ReadOnlySequence<byte>(MessageSerialisationUtility.ToBytes(message)),
-                QualityOfServiceLevel = MqttQualityOfServiceLevel.AtMostOnce
-            });        
+            try
+            {
+                await mqttClient.PublishAsync(new MqttApplicationMessage()
+                    { Topic = topic,
+                    Payload = new ReadOnlySequence<byte>(MessageSerialisationUtility.ToBytes(message)),
+                    QualityOfServiceLevel = MqttQualityOfServiceLevel.AtMostOnce
+                });        
+            }
+            catch (Exception)
+            { }
         }
         #endregion
 
