@@ -309,7 +309,7 @@ namespace SyveNo.ClientApp.Data
 
         /// <summary>
         /// The existence check and the write run under separate locks, so another thread can insert
-        /// in between. The update still matches on the model's primary key, not on matchCondition.
+        /// in between. The update matches on the primary key, so the model takes the matched row's key.
         /// </summary>
         public bool InsertOrUpdate<T>(T model, Func<T, bool> matchCondition) where T : class, ISqliteModel, new()
         {
@@ -317,8 +317,10 @@ namespace SyveNo.ClientApp.Data
             {
                 bool result;
 
-                if (IsExists(matchCondition))
+                var existing = GetRecord(matchCondition);
+                if (existing != null)
                 {
+                   model.Id = existing.Id;
                    result = UpdateRecord(model);
                 }
                 else
@@ -332,7 +334,10 @@ namespace SyveNo.ClientApp.Data
             return default(bool); // in case of exception
         }
 
-        public bool InsertOrUpdateMany<T>(IEnumerable<T> models, Func<T, bool> matchCondition) where T : class, ISqliteModel, new()
+        /// <summary>
+        /// matchCondition gets a stored row and the model, so each model is matched on its own.
+        /// </summary>
+        public bool InsertOrUpdateMany<T>(IEnumerable<T> models, Func<T, T, bool> matchCondition) where T : class, ISqliteModel, new()
         {
             try
             {
@@ -340,10 +345,10 @@ namespace SyveNo.ClientApp.Data
 
                 foreach (var model in models)
                 {
-                    // matchCondition does not depend on the current model, so every model in the
-                    // loop gets the same answer.
-                    if (IsExists(matchCondition))
+                    var existing = GetRecord<T>(row => matchCondition(row, model));
+                    if (existing != null)
                     {
+                        model.Id = existing.Id;
                         result &= UpdateRecord(model);
                     }
                     else
@@ -351,9 +356,7 @@ namespace SyveNo.ClientApp.Data
                         result &= InsertRecord(model);
                     }
                 }
-                // Gives true whenever no exception escapes. The accumulated result is not
-                // returned.
-                return true;
+                return result;
             }
             catch (Exception) { }
             return default(bool); // in case of exception
@@ -425,9 +428,8 @@ namespace SyveNo.ClientApp.Data
 
                     var pointList = new List<DevicePointModel>();
 
-                    // A device with null PointInfos throws here. The catch then drops the whole
-                    // batch and an empty list comes back.
-                    foreach (var pointInfo in deviceInfo.PointInfos)
+                    // A device with no point list gets an empty one.
+                    foreach (var pointInfo in deviceInfo.PointInfos ?? new List<DevicePointInfo>())
                     {
                         var point = new DevicePointModel
                         {
@@ -497,8 +499,9 @@ namespace SyveNo.ClientApp.Data
 
         public void SaveDevices(IEnumerable<DeviceInfo> deviceInfos)
         {
-            // Gives null for null input, which makes the foreach below throw.
+            // Gives null for null input; the stored devices are then kept.
             var deviceModels = FromDeviceInfosToDevices(deviceInfos);
+            if (deviceModels == null) return;
 
             // Existing devices and points are removed before the new set is inserted, so the table
             // holds only this batch.

@@ -55,12 +55,11 @@ namespace SyveNo.ClientApp.ViewModels
         }
 
         /// <summary>
-        /// The hash comes from the base object and not from the colour channels, so equal items can
-        /// hash differently in dictionaries and sets.
+        /// The hash comes from the colour channels, as equality does.
         /// </summary>
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return (A, R, G, B).GetHashCode();
         }
     }
 }

@@ -28,9 +28,18 @@ namespace SyveNo.ClientApp.Views
         protected override void OnAppearing()
         {
             base.OnAppearing();
+            // Hooked only while shown, so a page that is gone is not kept alive by the static event.
+            App.AlertServiceStatusChanged -= App_AlertServiceStatusChanged;
+            App.AlertServiceStatusChanged += App_AlertServiceStatusChanged;
             // Refreshes on each appearance because the status may have changed while the page was
             // hidden.
             SetButton(App.IsAlertServiceRunning);
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            App.AlertServiceStatusChanged -= App_AlertServiceStatusChanged;
         }
 
         private void SetButton(bool isRunning)

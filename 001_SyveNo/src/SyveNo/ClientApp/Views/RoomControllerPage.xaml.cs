@@ -181,7 +181,7 @@ namespace SyveNo.ClientApp.Views
 
                         DeviceInfo receivedDeviceInfo = mobileMqttMessage.Device;
                         // This lookup is case-sensitive, unlike the ClientId check above.
-                        DeviceModel reqDeviceModel = DeviceCollection.FirstOrDefault(ld => { return ld.UniqueId == receivedDeviceInfo.UniqueId; });
+                        DeviceModel reqDeviceModel = DeviceCollection.FirstOrDefault(ld => { return ld.UniqueId == receivedDeviceInfo?.UniqueId; });
                         if (reqDeviceModel != null && receivedDeviceInfo != null && receivedDeviceInfo.PointInfos != null)
                         {
                             foreach (var dp in receivedDeviceInfo.PointInfos)

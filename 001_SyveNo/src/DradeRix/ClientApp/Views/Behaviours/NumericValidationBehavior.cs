@@ -23,7 +23,7 @@ namespace DradeRix.ClientApp.Views.Behaviours
             if (!string.IsNullOrWhiteSpace(args.NewTextValue))
             {
                 var isValid = args.NewTextValue.ToCharArray().All(x => char.IsDigit(x));
-                ((Entry)sender).Text = isValid ? args.NewTextValue : args.NewTextValue.Remove(args.NewTextValue.Length - 1);
+                ((Entry)sender).Text = isValid ? args.NewTextValue : new string(args.NewTextValue.Where(char.IsDigit).ToArray());
             }
         }
     }

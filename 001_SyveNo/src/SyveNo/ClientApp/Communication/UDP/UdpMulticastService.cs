@@ -124,7 +124,7 @@ namespace SyveNo.ClientApp.Communication.UDP
             };
             this.MessageReceived += handler;
             await SendMessage(message);
-            var completed = tSrc.Task.Wait(3000);
+            var completed = await Task.WhenAny(tSrc.Task, Task.Delay(3000)) == tSrc.Task;
             this.MessageReceived -= handler;
             return completed ? tSrc.Task.Result : null;
         }
