@@ -1,6 +1,9 @@
+using System.Collections.Generic;
 using System.Linq;
 using Android.Host;
 using SyveNo.ClientApp;
+using SyveNo.ClientApp.Communication.Mqtt;
+using Torbelix.Automation.Pcl.Common.Models;
 using Xunit;
 using static SyveNo.Tests.Harness;
 
@@ -19,8 +22,12 @@ namespace SyveNo.Tests
             Until("Found 1 lock devices.");
             Screen.Tap("Configure");
             Screen.Type("Serial", Serial);
-            Screen.Tap("OK");
+            // Two taps before the lock answers.
+            var printed = Screen.Transcript.Count;
+            MainThread.Invoke(() => { Screen.Tap("OK"); Screen.Tap("OK"); return 0; });
             Until("Configuration done for lock Device.");
+            Settle(0.5);
+            Assert.DoesNotContain(Screen.Transcript.Skip(printed), l => l.StartsWith("error:"));
             Screen.Answer(false);
             Until("(Connect over WiFi)");
             Assert.Equal(LockId, App.Database.GetAllDevices().Single().UniqueId);
@@ -53,9 +60,18 @@ namespace SyveNo.Tests
             Assert.DoesNotContain("ssdp M-SEARCH", Lock.Commands.Skip(commands));
 
             Network.Set("wifi");
+            Screen.Tap("Search");
+            Until("Found 1 lock devices.");
+            Screen.Tap("Configure");
+            Screen.Type("Serial", Serial);
             Lock.StopAsync().Wait();
             try
             {
+                // A lock that stops answering refuses the serial number.
+                Screen.Tap("OK");
+                Until("Invalid Serial Number !");
+                Screen.Answer(false);
+                Start(storedLock: false);
                 Screen.Tap("Search");
                 Until("No lock device found !");
             }
@@ -95,9 +111,15 @@ namespace SyveNo.Tests
             Printed("Your phone is not connected to Wifi network.");
 
             Network.Set("wifi");
-            Lock.StopAsync().Wait();
             try
             {
+                // A lock that answers but whose broker is down.
+                Lock.StopBrokerAsync(cloud: false).Wait();
+                Screen.Tap("Connect over WiFi");
+                Printed("No Local Device Found !");
+                Assert.Contains("(Connect over WiFi)", Screen.Look());
+
+                Lock.StopAsync().Wait();
                 Screen.Tap("Connect over WiFi");
                 Printed("No Local Device Found !");
                 Assert.Contains("(Connect over WiFi)", Screen.Look());
@@ -112,9 +134,15 @@ namespace SyveNo.Tests
         public void CloudConnectUsesTheCloudBroker()
         {
             Start(storedLock: true);
+            App.Database.SaveDevice(new DeviceInfo { UniqueId = "DOOR-1", HostName = "door", DeviceType = DeviceType.DoorLock, PointInfos = new List<DevicePointInfo>() });
             Screen.Tap("Connect over Cloud");
             Until("Connected over Cloud");
             Assert.True(Lock.ClientCountAsync(cloud: true).Result > 0);
+
+            // Stopped, the app leaves the broker.
+            CommFactory.Stop().Wait();
+            Settle(0.5);
+            Assert.Equal(0, Lock.ClientCountAsync(cloud: true).Result);
         }
 
         [Fact]
