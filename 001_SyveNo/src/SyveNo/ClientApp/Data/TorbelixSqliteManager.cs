@@ -345,16 +345,7 @@ namespace SyveNo.ClientApp.Data
 
                 foreach (var model in models)
                 {
-                    var existing = GetRecord<T>(row => matchCondition(row, model));
-                    if (existing != null)
-                    {
-                        model.Id = existing.Id;
-                        result &= UpdateRecord(model);
-                    }
-                    else
-                    {
-                        result &= InsertRecord(model);
-                    }
+                    result &= InsertOrUpdate(model, row => matchCondition(row, model));
                 }
                 return result;
             }
