@@ -124,7 +124,7 @@ namespace StarLock
                 var path = context.Request.Url.AbsolutePath;
                 string body;
                 if (path == "/getinfo")
-                    body = JsonConvert.SerializeObject(new ManagedDeviceMessage { MessageType = DeviceMessageType.ManagedDevice, ClientId = Info.UniqueId, DeviceType = Info.DeviceType, Device = Info });
+                    body = JsonConvert.SerializeObject(InfoMessage(DeviceMessageType.ManagedDevice));
                 else if (path == "/validatechipid")
                     body = (context.Request.QueryString["serialnum"] == Info.SerialNumber).ToString().ToLowerInvariant();
                 else if (path == "/description.xml")
@@ -191,10 +191,10 @@ namespace StarLock
                         if (relay != null)
                             relay.State = point.State;
                     }
-                    await Publish(broker, Feedback(DeviceMessageType.OnOffFeedback));
+                    await Publish(broker, InfoMessage(DeviceMessageType.OnOffFeedback));
                     break;
                 case DeviceMessageType.DeviceManagedStatus:
-                    await Publish(broker, Feedback(DeviceMessageType.ControllerInfoFeedback));
+                    await Publish(broker, InfoMessage(DeviceMessageType.ControllerInfoFeedback));
                     break;
                 case DeviceMessageType.RestartCommand:
                     Info.PointInfos.ForEach(p => p.State = false);
@@ -202,7 +202,7 @@ namespace StarLock
             }
         }
 
-        private ManagedDeviceMessage Feedback(DeviceMessageType type)
+        private ManagedDeviceMessage InfoMessage(DeviceMessageType type)
         {
             return new ManagedDeviceMessage { MessageId = Guid.NewGuid().ToString(), MessageType = type, ClientId = Info.UniqueId, DeviceType = Info.DeviceType, Device = Info };
         }
