@@ -1,9 +1,7 @@
-using System.Collections.Generic;
 using System.Linq;
 using Android.Host;
 using SyveNo.ClientApp;
 using SyveNo.ClientApp.Communication.Mqtt;
-using Torbelix.Automation.Pcl.Common.Models;
 using Xunit;
 using static SyveNo.Tests.Harness;
 
@@ -14,14 +12,22 @@ namespace SyveNo.Tests
     /// </summary>
     public class ConnectionTests
     {
+        /// <summary>
+        /// Searches, finds the one lock, opens its configuration and types the serial number.
+        /// </summary>
+        private static void FindLockAndType(string serial)
+        {
+            Screen.Tap("Search");
+            Until("Found 1 lock devices.");
+            Screen.Tap("Configure");
+            Screen.Type("Serial", serial);
+        }
+
         [Fact]
         public void SetupFindsChecksAndStoresTheLock()
         {
             Start(storedLock: false);
-            Screen.Tap("Search");
-            Until("Found 1 lock devices.");
-            Screen.Tap("Configure");
-            Screen.Type("Serial", Serial);
+            FindLockAndType(Serial);
             // Two taps before the lock answers.
             var printed = Screen.Transcript.Count;
             MainThread.Invoke(() => { Screen.Tap("OK"); Screen.Tap("OK"); return 0; });
@@ -39,10 +45,7 @@ namespace SyveNo.Tests
         public void SetupRefusesAWrongOrEmptySerialNumber(string serial)
         {
             Start(storedLock: false);
-            Screen.Tap("Search");
-            Until("Found 1 lock devices.");
-            Screen.Tap("Configure");
-            Screen.Type("Serial", serial);
+            FindLockAndType(serial);
             Screen.Tap("OK");
             Until("Invalid Serial Number !");
             Assert.Empty(App.Database.GetAllDevices());
@@ -60,10 +63,7 @@ namespace SyveNo.Tests
             Assert.DoesNotContain("ssdp M-SEARCH", Lock.Commands.Skip(commands));
 
             Network.Set("wifi");
-            Screen.Tap("Search");
-            Until("Found 1 lock devices.");
-            Screen.Tap("Configure");
-            Screen.Type("Serial", Serial);
+            FindLockAndType(Serial);
             Lock.StopAsync().Wait();
             try
             {
@@ -134,7 +134,7 @@ namespace SyveNo.Tests
         public void CloudConnectUsesTheCloudBroker()
         {
             Start(storedLock: true);
-            App.Database.SaveDevice(new DeviceInfo { UniqueId = "DOOR-1", HostName = "door", DeviceType = DeviceType.DoorLock, PointInfos = new List<DevicePointInfo>() });
+            SaveDoorLock();
             Screen.Tap("Connect over Cloud");
             Until("Connected over Cloud");
             Assert.True(Lock.ClientCountAsync(cloud: true).Result > 0);

@@ -71,7 +71,7 @@ namespace SyveNo.Tests
         public void OtherDevicesOpenNothing()
         {
             Start(storedLock: true);
-            App.Database.SaveDevice(new DeviceInfo { UniqueId = "DOOR-1", HostName = "door", DeviceType = DeviceType.DoorLock, PointInfos = new List<DevicePointInfo>() });
+            SaveDoorLock();
             ConnectOverWifi();
             Screen.Select("Door Lock");
             Settle(0.5);

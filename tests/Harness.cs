@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -6,6 +7,7 @@ using System.Threading.Tasks;
 using Android.Host;
 using SyveNo.ClientApp;
 using SyveNo.ClientApp.Communication.Mqtt;
+using Torbelix.Automation.Pcl.Common.Models;
 using Xamarin.Forms;
 using Xunit;
 using Xunit.Sdk;
@@ -127,6 +129,14 @@ namespace SyveNo.Tests
         /// Lets the app's network work finish.
         /// </summary>
         public static void Settle(double seconds = 1) => Thread.Sleep(TimeSpan.FromSeconds(seconds));
+
+        /// <summary>
+        /// Stores a second device, a door lock with no points, beside the room controller.
+        /// </summary>
+        public static void SaveDoorLock()
+        {
+            App.Database.SaveDevice(new DeviceInfo { UniqueId = "DOOR-1", HostName = "door", DeviceType = DeviceType.DoorLock, PointInfos = new List<DevicePointInfo>() });
+        }
 
         public static void ConnectOverWifi()
         {

@@ -84,10 +84,15 @@ namespace SyveNo.Tests
             Start(storedLock: true);
             Screen.Tap(cloud ? "Connect over Cloud" : "Connect over WiFi");
             Until(cloud ? "Connected over Cloud" : "Connected over WiFi (Local)");
+            ShowDevicesTab();
+        }
+
+        private static void ShowDevicesTab()
+        {
             OpenSettings();
             Until("tab: Devices");
             Screen.Tap("Devices");
-            Until("Refresh Database");
+            Until("(Refresh Database)");
         }
 
         [Fact]
@@ -148,10 +153,7 @@ namespace SyveNo.Tests
             Until("(Connect over WiFi)");
 
             ConnectOverWifi();
-            OpenSettings();
-            Until("tab: Devices");
-            Screen.Tap("Devices");
-            Until("(Refresh Database)");
+            ShowDevicesTab();
             Screen.Tap("Refresh Database");
             Until("== Setup ==");
             Assert.False(App.IsAlertServiceRunning);
