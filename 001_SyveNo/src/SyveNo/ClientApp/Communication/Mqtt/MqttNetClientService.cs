@@ -98,9 +98,11 @@ namespace SyveNo.ClientApp.Communication.Mqtt
             // so a failed connect leaves the client with neither.
             if (mqttClient.IsConnected)
             {
-                // Awaited, so a failed subscription reaches the caller of Start.
-                await SubcribeForMessages();                
+                // The handler is attached while the subscriptions are in flight, so no message that
+                // follows them is missed; awaited after, so a failed subscription reaches the caller.
+                var subscribing = SubcribeForMessages();                
                 mqttClient.ApplicationMessageReceivedAsync += OnMqttMessageReceived;                           
+                await subscribing;
             }                        
         }
 
