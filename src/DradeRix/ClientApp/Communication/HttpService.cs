@@ -83,7 +83,7 @@ namespace DradeRix.ClientApp.Communication
                         }
                         catch (Exception)
                         {
-                            var deviceInfo = await GetDeviceRegInfoOverHttp("192.168.4.1");
+                            var deviceInfo = await GetDeviceRegInfoOverHttp(LocalDeviceSoftApIP);
                             if (deviceInfo != null)
                             {
                                 deviceInfo.IsInApMode = true;

@@ -27,14 +27,14 @@ namespace SyveNo.ClientApp.Views
             ToolbarItem refereshMenuItem = null;
             // Only iOS and Android get a toolbar item; on any other platform a null item is added
             // to ToolbarItems.
-            if (Device.RuntimePlatform == "iOS")
+            if (Device.RuntimePlatform == Device.iOS)
             {
                 refereshMenuItem = new ToolbarItem("refresh", null, () =>
                 {
                     OnRefresh();
                 });
             }
-            if (Device.RuntimePlatform == "Android")
+            if (Device.RuntimePlatform == Device.Android)
             {
                 refereshMenuItem = new ToolbarItem("refresh", "refresh32", () =>
                 {
