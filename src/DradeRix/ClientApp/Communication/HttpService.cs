@@ -70,8 +70,6 @@ namespace DradeRix.ClientApp.Communication
                             var device = await foundDevice.GetDeviceInfo();
                             if (device.DeviceType == SsdpDeviceType)
                             {
-                                var serialNumber = device.SerialNumber;
-
                                 var deviceInfo = await GetDeviceRegInfoOverHttp(foundDevice.DescriptionLocation.Host);
                                 if (deviceInfo != null)
                                 {

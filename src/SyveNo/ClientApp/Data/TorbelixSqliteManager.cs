@@ -245,9 +245,7 @@ namespace SyveNo.ClientApp.Data
 
             if (recordToDelete == null) return false;
 
-            var result = DeleteRecord(recordToDelete);            
-
-            return result;
+            return DeleteRecord(recordToDelete);
         }
         
         public bool DeleteAll<T>() where T : class, ISqliteModel, new()

@@ -90,7 +90,7 @@ namespace SyveNo.ClientApp.Models
                 if (String.IsNullOrWhiteSpace(Name))
                 {
                     Name = deviceType.GetTorbelixDeviceName();
-                    DeviceDescription = deviceType.GetTorbelixDescription(); ;
+                    DeviceDescription = deviceType.GetTorbelixDescription();
                 }
             }
         }

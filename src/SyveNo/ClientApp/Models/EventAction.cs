@@ -43,7 +43,7 @@ namespace SyveNo.ClientApp.Models
                 else if (DevicePointType == DevicePointType.Dimmer || DevicePointType == DevicePointType.Dimmer0_10)
                 {
                     // A DimmLevel of 40 shows as "40%".
-                    return $"{DimmLevel}{"%"}";
+                    return $"{DimmLevel}%";
                 }
                 return string.Empty;
             }

@@ -34,7 +34,7 @@ namespace SyveNo.ClientApp.Views
             // while the menu stays open.
             if (App.UseCloudComm)
             {
-                lblConnectionStatus.Text = string.Format("Connected over Cloud");
+                lblConnectionStatus.Text = "Connected over Cloud";
             }
             else
             {

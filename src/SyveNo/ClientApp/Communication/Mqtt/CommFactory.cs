@@ -102,7 +102,6 @@ namespace SyveNo.ClientApp.Communication.Mqtt
             {
                 CloudMqttService.MessageRecieved -= CloudMqttService_MessageRecieved;
                 await CloudMqttService.StopAsync();
-                await Task.CompletedTask;
                 CloudMqttService = null;
             }
             if (CloudMqttService == null || !CloudMqttService.IsConnected)
