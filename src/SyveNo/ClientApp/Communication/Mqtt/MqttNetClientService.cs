@@ -76,7 +76,7 @@ namespace SyveNo.ClientApp.Communication.Mqtt
         /// </summary>
         public async Task Start(string userName, string password, int port = 1883)
         {
-            var mqttClientOptionBuilder = new MqttClientOptions
+            var mqttClientOptions = new MqttClientOptions
             {
                 ClientId = Guid.NewGuid().ToString(),
                 CleanSession = true,
@@ -89,11 +89,11 @@ namespace SyveNo.ClientApp.Communication.Mqtt
             // ignored.
             if (!string.IsNullOrEmpty(userName))
             {
-                mqttClientOptionBuilder.Credentials = new MqttClientCredentials(userName, Encoding.UTF8.GetBytes(password ?? string.Empty));
+                mqttClientOptions.Credentials = new MqttClientCredentials(userName, Encoding.UTF8.GetBytes(password ?? string.Empty));
             }
             var factory = new MqttClientFactory();
             mqttClient = factory.CreateMqttClient();
-            await mqttClient.ConnectAsync(mqttClientOptionBuilder);
+            await mqttClient.ConnectAsync(mqttClientOptions);
             // Subscription and the receive handler are attached only after a connection succeeds,
             // so a failed connect leaves the client with neither.
             if (mqttClient.IsConnected)
