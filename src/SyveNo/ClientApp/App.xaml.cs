@@ -49,7 +49,7 @@ namespace SyveNo.ClientApp
             {
                 if (database == null)
                 {
-                    database = new SyveNo.ClientApp.Data.TorbelixSqliteManager();
+                    database = new TorbelixSqliteManager();
                 }
                 return database;
             }

@@ -40,7 +40,7 @@ namespace SyveNo.ClientApp.Views
                 alertServiceManager.StopAlertService();
             }
             App.ConnectionStatus = ConnectionStatus.Unknown;
-            Xamarin.Forms.Application.Current.MainPage = new WelcomePage();
+            Application.Current.MainPage = new WelcomePage();
         }
 
         private void CheckForCloudMode()
@@ -73,7 +73,7 @@ namespace SyveNo.ClientApp.Views
             }
             // The same teardown as ExitApp, but it leads to SetupPage instead of WelcomePage.
             App.ConnectionStatus = ConnectionStatus.Unknown;
-            Xamarin.Forms.Application.Current.MainPage = new SetupPage();
+            Application.Current.MainPage = new SetupPage();
         }
 
         public async void SearchForDevices()
@@ -93,7 +93,7 @@ namespace SyveNo.ClientApp.Views
                         string hostName = foundDevice.DescriptionLocation.Host;
 
                         DeviceInfo deviceInfo = new DeviceInfo();
-                        deviceInfo.DeviceType = Torbelix.Automation.Pcl.Common.Models.DeviceType.MirovioEDL;
+                        deviceInfo.DeviceType = DeviceType.MirovioEDL;
                         deviceInfo.HostName = hostName;
                         deviceInfo.UniqueId = uniqueId;
                         deviceInfo.LocalIp = hostName;

@@ -125,7 +125,7 @@ namespace SyveNo.ClientApp.Views
                     continue;
                 }
 
-                Xamarin.Forms.View view = GetDevicePointView(model, _deviceModel);
+                View view = GetDevicePointView(model, _deviceModel);
                 if (view != null)
                 {
                     this.deviceContainer.Children.Add(view);
@@ -218,14 +218,14 @@ namespace SyveNo.ClientApp.Views
             }
         }
 
-        private Xamarin.Forms.View GetDevicePointView(DevicePointModel model, DeviceModel device)
+        private View GetDevicePointView(DevicePointModel model, DeviceModel device)
         {
-            Xamarin.Forms.DataTemplate dataTemplate = null;
+            DataTemplate dataTemplate = null;
             // Only relays on a home-automation controller have a template; other points return
             // null and get no row.
             if (device.DeviceType == DeviceType.HomeAutomationController && model.PointType == (int)DevicePointType.Relay)
             {
-                dataTemplate = this.Resources["onOffSwitchDataTemplate"] as Xamarin.Forms.DataTemplate;
+                dataTemplate = this.Resources["onOffSwitchDataTemplate"] as DataTemplate;
             }
 
             if (dataTemplate == null)
@@ -239,7 +239,7 @@ namespace SyveNo.ClientApp.Views
                 return null;
             }
 
-            Xamarin.Forms.View retView = viewCell.View;
+            View retView = viewCell.View;
             // The row binds straight to the point model, so feedback updates to it redraw the row.
             retView.BindingContext = model;
 

@@ -30,7 +30,7 @@ namespace SyveNo.ClientApp.Communication.Mqtt
 
         static CommFactory()
         {
-            ClientId = System.Guid.NewGuid().ToString();
+            ClientId = Guid.NewGuid().ToString();
         }
 
 
@@ -148,7 +148,7 @@ namespace SyveNo.ClientApp.Communication.Mqtt
             catch
             {
             }
-            ClientId = System.Guid.NewGuid().ToString();
+            ClientId = Guid.NewGuid().ToString();
         }
 
         #endregion
@@ -159,7 +159,7 @@ namespace SyveNo.ClientApp.Communication.Mqtt
         {
             var devices = App.Database.GetAllDevices(true);
             if (devices != null) { return devices.Select(d => d.UniqueId).ToList(); }
-            return System.Linq.Enumerable.Empty<string>();
+            return Enumerable.Empty<string>();
         }
 
         #endregion

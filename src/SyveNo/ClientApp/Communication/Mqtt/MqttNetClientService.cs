@@ -56,7 +56,7 @@ namespace SyveNo.ClientApp.Communication.Mqtt
 
         #region event handlers
 
-        public event EventHandler<Torbelix.Automation.Pcl.Common.Communication.Messages.DeviceMessageBase> MessageRecieved;
+        public event EventHandler<DeviceMessageBase> MessageRecieved;
 
         #endregion
         
