@@ -10,7 +10,7 @@ using static SyveNo.Tests.Harness;
 namespace SyveNo.Tests
 {
     /// <summary>
-    /// Jobs 7 and 11: the lock's alerts, and the Android alert service.
+    /// The lock's alerts, and the Android alert service.
     /// </summary>
     public class AlertTests
     {

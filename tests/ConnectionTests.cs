@@ -8,7 +8,7 @@ using static SyveNo.Tests.Harness;
 namespace SyveNo.Tests
 {
     /// <summary>
-    /// Jobs 2 to 5: set up a lock, connect over Wi-Fi and over the cloud, setup again behind the PIN.
+    /// Set up a lock, connect over Wi-Fi and over the cloud, setup again behind the PIN.
     /// </summary>
     public class ConnectionTests
     {

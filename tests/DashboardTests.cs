@@ -12,7 +12,7 @@ using static SyveNo.Tests.Harness;
 namespace SyveNo.Tests
 {
     /// <summary>
-    /// Job 6: the dashboard and the room controller driving the lock's relays.
+    /// The dashboard and the room controller driving the lock's relays.
     /// </summary>
     public class DashboardTests
     {

@@ -8,7 +8,7 @@ using static SyveNo.Tests.Harness;
 namespace SyveNo.Tests
 {
     /// <summary>
-    /// Jobs 8, 9, 10 and 12: settings behind the PIN, change PIN, the devices tab, About and Exit.
+    /// Settings behind the PIN, change PIN, the devices tab, About and Exit.
     /// </summary>
     public class SettingsTests
     {
